@@ -36,6 +36,6 @@ public static class EvenMoreExtensions
     public static void SetWorldFromLocal(this Transform thiss, Transform st)
     {
         thiss.position = st.localPosition;
-        thiss.localRotation = st.localRotation;
+        thiss.rotation = st.localRotation;
     }
 }
