@@ -236,7 +236,7 @@ public class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears nav cells at z=1, while the rest of the code reads and writes nav at z=0.
+    /// Clears nav cells at z=0, the layer the rest of the code reads and writes nav at.
     /// </summary>
     public void ResetNav() {
         for (int x = -navMap.size.x; x < navMap.size.x; x++) {
@@ -244,7 +244,7 @@ public class GameController : MonoBehaviour
                 Vector3Int stairCoords = new Vector3Int(navMap.origin.x, navMap.origin.y, 0);
                 stairCoords.x = x;
                 stairCoords.y = y;
-                stairCoords.z = 1;
+                stairCoords.z = 0;
                  
                 navMap.SetTile(stairCoords, null);
 

@@ -29,13 +29,11 @@ namespace UnityEngine
         /// <summary>Registers a scene in build order; build makes its objects.</summary>
         public static void AddScene(string name, Action build) => scenes.Add((name, build));
 
-        /// <summary>Forgets the scenes, their objects, time and input (script statics stay).</summary>
+        /// <summary>Unloads the scene and forgets the scenes, time and input (script statics stay).</summary>
         public static void Reset()
         {
+            Unload();
             scenes.Clear();
-            sceneObjects.Clear();
-            destroyQueue.Clear();
-            coroutines.Clear();
             pendingLoad = -1;
             fixedTimeLeft = 0;
             Time.time = 0;
@@ -52,18 +50,24 @@ namespace UnityEngine
         /// <summary>Loads a scene at once (the host's start); scripts load at the end of a frame.</summary>
         public static void LoadScene(int buildIndex)
         {
-            foreach (GameObject go in sceneObjects.ToArray())
-                if (go.transform.parent == null) DestroyNow(go);
-            sceneObjects.Clear();
-            coroutines.Clear();
-            destroyQueue.Clear();
-            Physics2D.Clear();
+            Unload();
             activeScene = new Scene(scenes[buildIndex].name, buildIndex);
             loading = true;
             try { scenes[buildIndex].build(); }
             finally { loading = false; }
             foreach (GameObject go in sceneObjects.ToArray())
                 if (go.transform.parent == null && go.activeSelf) Activate(go);
+        }
+
+        /// <summary>Every object of the scene gets OnDisable and OnDestroy.</summary>
+        static void Unload()
+        {
+            foreach (GameObject go in sceneObjects.ToArray())
+                if (go.transform.parent == null) DestroyNow(go);
+            sceneObjects.Clear();
+            coroutines.Clear();
+            destroyQueue.Clear();
+            Physics2D.Clear();
         }
 
         internal static void RequestLoad(int buildIndex)

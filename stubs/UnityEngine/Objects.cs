@@ -26,6 +26,9 @@ namespace UnityEngine
         /// <summary>Destroys the object at the end of the frame.</summary>
         public static void Destroy(Object obj) => EngineHost.Destroy(obj);
 
+        /// <summary>The active components of this type in the active scene.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Component => new List<T>(EngineHost.ActiveComponents<T>()).ToArray();
+
         public static T Instantiate<T>(T original) where T : Object => EngineHost.Instantiate(original, null, null);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>

@@ -38,7 +38,7 @@ namespace UnityEngine
         internal override bool Contains(Vector2 point)
         {
             Vector2 local = (Vector2)(Quaternion.Inverse(transform.rotation) * ((Vector3)point - transform.position)) - offset;
-            return Math.Abs(local.x) <= size.x / 2 && Math.Abs(local.y) <= size.y / 2;
+            return Math.Abs(local.x) < size.x / 2 && Math.Abs(local.y) < size.y / 2;
         }
     }
 

@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.Tilemaps;
+
+/// <summary>Loads the example host's scenes and plays input into them, as the host does.</summary>
+static class TestScenes
+{
+    public static void Load(int buildIndex, int seed = 1)
+    {
+        EngineHost.Reset();
+        Debug.unityLogger.logEnabled = false;
+        UnityEngine.Random.InitState(seed);
+        SceneBuilder.RegisterScenes();
+        EngineHost.LoadScene(buildIndex);
+        EngineHost.Frame();
+    }
+
+    public static Tilemap Map(string name) => GameObject.Find(name).GetComponent<Tilemap>();
+
+    public static Vector3Int Cell(int x, int y, int z = 0) => new Vector3Int(x, y, z);
+
+    /// <summary>Moves the mouse to a world point and presses for one frame (left, or right).</summary>
+    public static void Click(float x, float y, bool right = false)
+    {
+        Mouse.current.position.Set(Camera.main.WorldToScreenPoint(new Vector3(x, y, 0)));
+        (right ? Mouse.current.rightButton : Mouse.current.leftButton).Press();
+        EngineHost.Frame();
+    }
+}
