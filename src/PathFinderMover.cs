@@ -55,8 +55,7 @@ public class PathFinderMover : MonoBehaviour
         float totalPathLength = 0;
         var vectorWaypointList = pathfinder.GetPathPointList();
 
-        // Stops one short of the last pair, so the final segment is never counted in the length.
-        for (int waypointIndex = 0; waypointIndex + 2 < vectorWaypointList.Count; waypointIndex++)
+        for (int waypointIndex = 0; waypointIndex + 1 < vectorWaypointList.Count; waypointIndex++)
         {
             totalPathLength += (vectorWaypointList[waypointIndex + 1] - vectorWaypointList[waypointIndex]).magnitude;
         }

@@ -450,9 +450,7 @@ public class PlayerController : MonoBehaviour
     {
         float agg = 0f;
         List<Vector3Int> list = pathfinder.GetPathPointList();
-        // Stops one pair early, so the last segment is not counted: with points at 0,1,2,3 along x
-        // it sums 2, not 3.
-        for(int i = 0; i + 2 < list.Count; i++)
+        for(int i = 0; i + 1 < list.Count; i++)
         {
             agg = agg + (list[i + 1] - list[i]).magnitude;
         }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Tilemaps;
@@ -19,11 +21,31 @@ static class TestScenes
 
     public static Vector3Int Cell(int x, int y, int z = 0) => new Vector3Int(x, y, z);
 
+    public static Vector3Int PlayerCell => Map("Ground").WorldToCell(PlayerController.Instance.transform.position);
+
+    /// <summary>Moves the mouse to a world point for one frame.</summary>
+    public static void Move(float x, float y)
+    {
+        Mouse.current.position.Set(Camera.main.WorldToScreenPoint(new Vector3(x, y, 0)));
+        EngineHost.Frame();
+    }
+
     /// <summary>Moves the mouse to a world point and presses for one frame (left, or right).</summary>
     public static void Click(float x, float y, bool right = false)
     {
         Mouse.current.position.Set(Camera.main.WorldToScreenPoint(new Vector3(x, y, 0)));
         (right ? Mouse.current.rightButton : Mouse.current.leftButton).Press();
         EngineHost.Frame();
+    }
+
+    /// <summary>What the stand-in printed (sounds, animator triggers) while act ran.</summary>
+    public static string Output(Action act)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try { act(); }
+        finally { Console.SetOut(console); }
+        return output.ToString();
     }
 }
