@@ -50,7 +50,7 @@ public class AgreementBehavior : MonoBehaviour
        // splashImages must hold at least one sprite, or the index is out of range.
        letterImage.GetComponent<Image>().sprite = splashImages[Random.Range(0, splashImages.Count)];
         agreementAudio.PlayOneShot(letterSound);
-        // The event timer is paused while the letter is open and resumed on accept.
+        // The event timer is paused while the letter is open and resumed on accept or decline.
         Timer.Instance.useEventTimer = false;
     }
 
@@ -72,8 +72,9 @@ public class AgreementBehavior : MonoBehaviour
     public void DeclineAgreement(){
         letterAnimator.SetTrigger("letterOut");
         playerObject.GetComponent<PlayerController>().ToggleInputLock();
-        // Declining only unlocks input and blocks the domain; the event timer stays paused here.
+        // Declining unlocks input, keeps the domain blocked and resumes the event timer.
         ObeliskManager.GetByID(thisObeliskID).BlockDomainToggle(thisObeliskID, true);
+        Timer.Instance.useEventTimer = true;
     }
     // Update is called once per frame
     void Update()

@@ -35,9 +35,10 @@ public class BillBehavior : MonoBehaviour, IPointerClickHandler
 
      public void cleanupBills(){
          billObjects = GameObject.FindGameObjectsWithTag("Bills");
-         // Array.Clear only nulls entries of the local array; the tagged objects themselves stay
-         // in the scene.
-         System.Array.Clear (billObjects, 0, billObjects.Length);
+         foreach (GameObject bill in billObjects)
+         {
+             Destroy(bill);
+         }
     }
     public void OnPointerClick(PointerEventData eventData)
     {

@@ -1,5 +1,4 @@
 using DoodleStudio95;
-using SimplePF2D;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
@@ -10,9 +9,6 @@ using Xunit;
 public class PlayerTests
 {
     static PlayerController Player => PlayerController.Instance;
-
-    static bool Reachable(int x, int y) =>
-        new Path(GameObject.Find("Grid").GetComponent<SimplePathFinding2D>()).CreatePath(new Vector3(7, 6, 0), new Vector3(x, y, 0));
 
     static void Teleport(int x, int y)
     {
@@ -138,7 +134,7 @@ public class PlayerTests
         TestScenes.Click(8, 6);
         Assert.Equal("ground_block", Player.carriedTile.name);
         Assert.False(ground.HasTile(TestScenes.Cell(8, 6)));
-        Assert.False(Reachable(8, 6));
+        Assert.False(TestScenes.Reachable(8, 6));
 
         Player.toggleUIBlock();
         stacks.SetTile(TestScenes.Cell(6, 5, 2), GameController.Instance.stackBlock);
@@ -159,7 +155,7 @@ public class PlayerTests
         TestScenes.Click(8, 6);
         Assert.Equal("block", stacks.GetTile(TestScenes.Cell(8, 6, 1)).name);
         Assert.False(Player.hasBlock);
-        Assert.False(Reachable(8, 6));
+        Assert.False(TestScenes.Reachable(8, 6));
 
         Teleport(5, 5);
         Player.toggleUIBlock();
@@ -167,7 +163,7 @@ public class PlayerTests
         TestScenes.Click(4, 4);
         Assert.True(ground.HasTile(TestScenes.Cell(4, 4)));
         Assert.False(nav.HasTile(TestScenes.Cell(4, 4)));
-        Assert.True(Reachable(4, 4));
+        Assert.True(TestScenes.Reachable(4, 4));
 
         Teleport(0, 5);
         Player.toggleUIBlock();
@@ -205,7 +201,7 @@ public class PlayerTests
         EngineHost.Run(4);
         Assert.True(GameController.gameOver);
         Assert.True(GameController.Instance.gameOverScreen.activeSelf);
-        Assert.True(Reachable(3, 9));
+        Assert.True(TestScenes.Reachable(3, 9));
 
         PlayerController fallen = Player;
         Player.changeDebt(50);
@@ -213,7 +209,7 @@ public class PlayerTests
         EngineHost.Frame();
         Assert.NotSame(fallen, Player);
         Assert.False(GameController.gameOver);
-        Assert.Equal("0", GameObject.Find("Debt").GetComponent<Text>().text);
+        Assert.Equal("0", TestScenes.Text("Debt"));
         Assert.True(TestScenes.Map("Ground").HasTile(TestScenes.Cell(7, 5)));
 
         Player.transform.position = new Vector3(7, -41, 0);

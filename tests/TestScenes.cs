@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.Tilemaps;
 
@@ -20,6 +21,22 @@ static class TestScenes
     public static Tilemap Map(string name) => GameObject.Find(name).GetComponent<Tilemap>();
 
     public static Vector3Int Cell(int x, int y, int z = 0) => new Vector3Int(x, y, z);
+
+    public static string Text(string name) => GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+
+    /// <summary>Whether a path leads from cell (7, 6) to this cell.</summary>
+    public static bool Reachable(int x, int y) =>
+        new SimplePF2D.Path(GameObject.Find("Grid").GetComponent<SimplePF2D.SimplePathFinding2D>()).CreatePath(new Vector3(7, 6, 0), new Vector3(x, y, 0));
+
+    /// <summary>A pointer click on a UI object (down, up, click), then a frame.</summary>
+    public static void UiClick(string name)
+    {
+        GameObject target = GameObject.Find(name);
+        ExecuteEvents.Execute(target, new PointerEventData(), ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(target, new PointerEventData(), ExecuteEvents.pointerUpHandler);
+        ExecuteEvents.Execute(target, new PointerEventData { clickCount = 1 }, ExecuteEvents.pointerClickHandler);
+        EngineHost.Frame();
+    }
 
     public static Vector3Int PlayerCell => Map("Ground").WorldToCell(PlayerController.Instance.transform.position);
 
