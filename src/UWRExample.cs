@@ -12,6 +12,7 @@ public class UWRExample : MonoBehaviour
     public Button saveButton;
     [Multiline(8)]
     public string defaultText;
+    public string saveUrl = "https://savehost.example/save.php";
 
     [ContextMenu("get")]
     void Start()
@@ -67,7 +68,7 @@ public class UWRExample : MonoBehaviour
 
         // The save button is hidden while the request runs so saves cannot overlap.
         saveButton?.gameObject.SetActive(false); // hide/show the "button" for saving
-        UnityWebRequest www = UnityWebRequest.Post("https://savehost.example/save.php", form); // data-write to server
+        UnityWebRequest www = UnityWebRequest.Post(saveUrl, form); // data-write to server
         yield return www.SendWebRequest(); // for this web call
         if (www.isNetworkError) Debug.LogError("failed to get text");
         else
