@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Net;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -161,8 +160,7 @@ public class DesktopTests
     public void StartGameOnTheLastSceneLoadsNothing()
     {
         EngineHost.Reset();
-        MethodInfo buildDesktop = typeof(SceneBuilder).GetMethod("BuildDesktop", BindingFlags.NonPublic | BindingFlags.Static);
-        EngineHost.AddScene("Desktop", () => buildDesktop.Invoke(null, null));
+        EngineHost.AddScene("Desktop", SceneBuilder.BuildDesktop);
         EngineHost.LoadScene(0);
         EngineHost.Frame();
         GameObject icon = GameObject.Find("GameIcon");
