@@ -36,7 +36,8 @@ public class FlowerManager : MonoBehaviour
 
         // Destroyed flowers compare equal to null under Unity's overloaded operator and are
         // skipped.
-        foreach (FlowerController flower in AllFlowers)
+        // A copy is walked, since RefreshAllFlowers clears and refills AllFlowers when one grows.
+        foreach (FlowerController flower in new List<FlowerController>(AllFlowers))
         {
             
             if(flower != null){
