@@ -41,9 +41,8 @@ public class NeighborBehavior : CursorInteractableMB
         GridCursor.RegisterInteractable(this); // registere the neighbor as an interactable object
 
         audioSource = GetComponent<AudioSource>();
-        // Random.Range with ints excludes the upper bound, so the ID falls in 0 to Count-1; it
-        // assumes IDs match list positions.
-        var randomObeliskID = UnityEngine.Random.Range(0, ObeliskManager.AllObelisks.Count);
+        // The ID is taken from a registered obelisk, as IDs start at 1 and not at list positions.
+        var randomObeliskID = ObeliskManager.AllObelisks[UnityEngine.Random.Range(0, ObeliskManager.AllObelisks.Count)].obID;
         obelisk = ObeliskManager.GetByID(randomObeliskID);
         // Debt is drawn from 20 to 999, because the int upper bound is exclusive.
         debt = UnityEngine.Random.Range(20, 1000);

@@ -105,9 +105,9 @@ public class SoldierController : CursorInteractableMB
 
 
 
-        // Random.Range with ints excludes the upper bound, so IDs run 0 to Count-1 and debts 20 to
-        // 999.
-        int randomObeliskID = UnityEngine.Random.Range(0, ObeliskManager.AllObelisks.Count);
+        // The ID is taken from a registered obelisk, as IDs start at 1. Random.Range with ints
+        // excludes the upper bound, so debts run 20 to 999.
+        int randomObeliskID = ObeliskManager.AllObelisks[UnityEngine.Random.Range(0, ObeliskManager.AllObelisks.Count)].obID;
         obelisk = ObeliskManager.GetByID(randomObeliskID);
         debt = UnityEngine.Random.Range(20, 1000);
 
