@@ -12,17 +12,13 @@ public class PeopleTests
 {
     static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
-    static Vector3Int CellOf(Component c) => TestScenes.Map("Ground").WorldToCell(c.transform.position);
-
-    static string Message => Find<Text>("MessageText").text;
-
     /// <summary>Runs frames until done holds, for at most the given seconds.</summary>
     static void RunUntil(Func<bool> done, float seconds)
     {
         for (int i = 0; i < seconds * 60 && !done(); i++) EngineHost.Frame();
     }
 
-    static void Dig(Component standing) => TestScenes.Map("Ground").SetTile(CellOf(standing), null);
+    static void Dig(Component standing) => TestScenes.Map("Ground").SetTile(TestScenes.CellOf(standing), null);
 
     /// <summary>Takes the ground from under a person; once it has fallen away its debt is its obelisk's.</summary>
     static void FallsAndPassesItsDebt(Component person, int debt, ObeliskController obelisk, string message)
@@ -31,7 +27,7 @@ public class PeopleTests
         RunUntil(() => person == null, 20);
         Assert.True(person == null);
         Assert.Equal(debt, obelisk.playerDebt);
-        Assert.Equal(message, Message);
+        Assert.Equal(message, TestScenes.Text("MessageText"));
     }
 
     [Fact]
@@ -44,7 +40,7 @@ public class PeopleTests
         Assert.True(mover.hasDestination);
         Assert.False(mover.haveReachedDestination);
         EngineHost.Run(4);
-        Assert.Equal(TestScenes.Cell(11, 8), CellOf(mover));
+        Assert.Equal(TestScenes.Cell(11, 8), TestScenes.CellOf(mover));
         Assert.True(mover.haveReachedDestination);
 
         mover.moveToWorldPosition(new Vector2(1, 1));
@@ -61,7 +57,7 @@ public class PeopleTests
         mover.dbgMoveToMouseClicks = true;
         TestScenes.Click(9, 8);
         EngineHost.Run(3);
-        Assert.Equal(TestScenes.Cell(9, 8), CellOf(mover));
+        Assert.Equal(TestScenes.Cell(9, 8), TestScenes.CellOf(mover));
     }
 
     [Fact]
@@ -74,7 +70,7 @@ public class PeopleTests
 
         RunUntil(() => worker.hasBlock, 5);
         Vector3Int taken = before.Single(c => !ground.HasTile(c));
-        Assert.Equal(1f, (CellOf(worker) - taken).magnitude);
+        Assert.Equal(1f, (TestScenes.CellOf(worker) - taken).magnitude);
         Assert.Equal("ground_block", worker.carriedTile.name);
         Assert.False(new Path(Find<SimplePathFinding2D>("Grid")).CreatePath(new Vector3(7, 5, 0), new Vector3(taken.x, taken.y, 0)));
 
@@ -88,7 +84,7 @@ public class PeopleTests
 
         worker.transform.position = new Vector3(9, 9, 0);
         EngineHost.Run(0.1f);
-        Assert.Equal(TestScenes.Cell(8, 9), CellOf(worker));
+        Assert.Equal(TestScenes.Cell(8, 9), TestScenes.CellOf(worker));
         Dig(worker);
         EngineHost.Run(0.1f);
         Assert.True(worker.falling);
@@ -127,7 +123,7 @@ public class PeopleTests
         EngineHost.Run(3);
         Assert.Same(PlayerController.Instance.gameObject, soldier.victim);
         EngineHost.Run(2);
-        Assert.Equal(TestScenes.Cell(12, 7), CellOf(soldier));
+        Assert.Equal(TestScenes.Cell(12, 7), TestScenes.CellOf(soldier));
 
         TestScenes.Click(9, 6);
         EngineHost.Run(5);

@@ -10,12 +10,6 @@ public class PlayerTests
 {
     static PlayerController Player => PlayerController.Instance;
 
-    static void Teleport(int x, int y)
-    {
-        Player.transform.position = new Vector3(x, y, 0);
-        EngineHost.Frame();
-    }
-
     [Fact]
     public void LeftClickOnGroundWalksThePlayerThere()
     {
@@ -61,7 +55,7 @@ public class PlayerTests
     public void APathOfFifteenStepsIsKeptAndOneOfSixteenDropped()
     {
         TestScenes.Load(1);
-        Teleport(0, 5);
+        TestScenes.Teleport(0, 5);
 
         TestScenes.Click(15, 5);
         Assert.True(Player.pathfinder.IsGenerated());
@@ -157,7 +151,7 @@ public class PlayerTests
         Assert.False(Player.hasBlock);
         Assert.False(TestScenes.Reachable(8, 6));
 
-        Teleport(5, 5);
+        TestScenes.Teleport(5, 5);
         Player.toggleUIBlock();
         Assert.Contains("[audio] nope", TestScenes.Output(() => TestScenes.Click(5, 5)));
         TestScenes.Click(4, 4);
@@ -165,7 +159,7 @@ public class PlayerTests
         Assert.False(nav.HasTile(TestScenes.Cell(4, 4)));
         Assert.True(TestScenes.Reachable(4, 4));
 
-        Teleport(0, 5);
+        TestScenes.Teleport(0, 5);
         Player.toggleUIBlock();
         Assert.Contains("[audio] nope", TestScenes.Output(() => TestScenes.Click(-1, 5)));
         Assert.False(ground.HasTile(TestScenes.Cell(-1, 5)));

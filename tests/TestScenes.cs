@@ -38,7 +38,16 @@ static class TestScenes
         EngineHost.Frame();
     }
 
-    public static Vector3Int PlayerCell => Map("Ground").WorldToCell(PlayerController.Instance.transform.position);
+    public static Vector3Int CellOf(Component c) => Map("Ground").WorldToCell(c.transform.position);
+
+    public static Vector3Int PlayerCell => CellOf(PlayerController.Instance);
+
+    /// <summary>Puts the player on a world point and runs a tenth of a second.</summary>
+    public static void Teleport(float x, float y)
+    {
+        PlayerController.Instance.transform.position = new Vector3(x, y, 0);
+        EngineHost.Run(0.1f);
+    }
 
     /// <summary>Moves the mouse to a world point for one frame.</summary>
     public static void Move(float x, float y)

@@ -13,12 +13,6 @@ public class WorldTests
 
     static Vector3Int Cell(int x, int y, int z = 0) => TestScenes.Cell(x, y, z);
 
-    static void Teleport(float x, float y)
-    {
-        Player.transform.position = new Vector3(x, y, 0);
-        EngineHost.Run(0.1f);
-    }
-
     static List<Vector3Int> FlowerCells() =>
         Object.FindObjectsOfType<FlowerController>().Select(f => f.flowerGridPosition).Distinct().OrderBy(c => c.x * 100 + c.y).ToList();
 
@@ -27,8 +21,6 @@ public class WorldTests
         Tilemap ground = TestScenes.Map("Ground");
         return ground.cellBounds.allPositionsWithin.Where(c => ground.GetTile(c)?.name == "roseBlock").OrderBy(c => c.x * 100 + c.y).ToList();
     }
-
-    static string Message => GameObject.Find("MessageText").GetComponent<Text>().text;
 
     static void EndsOnTheDesktopWithTheWatchCursor()
     {
@@ -54,7 +46,7 @@ public class WorldTests
         Assert.True(Roses().Count > 3);
         Assert.Equal(Roses(), FlowerCells());
 
-        Teleport(10, 8);
+        TestScenes.Teleport(10, 8);
         TestScenes.Click(10, 8, right: true);
         TestScenes.Click(10, 7);
         Assert.Equal("roseBlock", Player.carriedTile.name);
@@ -85,7 +77,7 @@ public class WorldTests
 
         EngineHost.Run(3);
         Assert.Equal(2, logo.enables);
-        Assert.Equal("Thank you for Playing", Message);
+        Assert.Equal("Thank you for Playing", TestScenes.Text("MessageText"));
 
         EndsOnTheDesktopWithTheWatchCursor();
     }
@@ -104,7 +96,7 @@ public class WorldTests
         }
         Assert.Equal(2, picked.Count);
 
-        Teleport(13, 8);
+        TestScenes.Teleport(13, 8);
         TestScenes.Click(13, 8, right: true);
         TestScenes.Click(14, 8);
         EngineHost.Frame();
@@ -120,13 +112,13 @@ public class WorldTests
         Assert.False(TestScenes.Map("Nav").HasTile(Cell(3, 1)));
         Assert.Single(GameObject.FindGameObjectsWithTag("Stairs"));
 
-        Teleport(1, 1);
+        TestScenes.Teleport(1, 1);
         Assert.Equal(Cell(4, 1), TestScenes.PlayerCell);
-        Teleport(4, 2);
+        TestScenes.Teleport(4, 2);
         Assert.Equal(Cell(1, 1), TestScenes.PlayerCell);
 
         // Taking the bottom turns the top back into ground; placing it on a stack builds anew.
-        Teleport(2, 2);
+        TestScenes.Teleport(2, 2);
         TestScenes.Click(2, 2, right: true);
         TestScenes.Click(1, 1);
         Assert.Equal("stairs_bottom", Player.carriedTile.name);
@@ -143,7 +135,7 @@ public class WorldTests
         Assert.Equal("stairs_top", Player.carriedTile.name);
         Assert.Null(stacks.GetTile(Cell(1, 2, 1)));
         Assert.Empty(GameObject.FindGameObjectsWithTag("Stairs"));
-        Teleport(3, 3);
+        TestScenes.Teleport(3, 3);
         TestScenes.Click(4, 4);
         Assert.Equal("stairs_top", ground.GetTile(Cell(4, 4)).name);
         Assert.Equal("stairs_bottom", stacks.GetTile(Cell(2, 4, 1)).name);
@@ -177,9 +169,9 @@ public class WorldTests
         Assert.True(Player.inputLock);
 
         EngineHost.Run(1);
-        Assert.Equal("You have been conscripted", Message);
+        Assert.Equal("You have been conscripted", TestScenes.Text("MessageText"));
         EngineHost.Run(3);
-        Assert.Equal("Game Over", Message);
+        Assert.Equal("Game Over", TestScenes.Text("MessageText"));
         EndsOnTheDesktopWithTheWatchCursor();
     }
 
@@ -213,7 +205,7 @@ public class WorldTests
         Assert.False(TestScenes.Map("Nav").HasTile(Cell(4, 4)));
         Assert.Equal("roseBlock", ground.GetTile(Cell(5, 5)).name);
 
-        Teleport(2, 1);
+        TestScenes.Teleport(2, 1);
         TestScenes.Click(2, 1, right: true);
         TestScenes.Click(3, 1);
         StairwayManager.Instance.RefreshAllStairs();
@@ -235,7 +227,7 @@ public class WorldTests
 
         TestScenes.Load(1);
         Player.falling = true;
-        Teleport(15, 11);
+        TestScenes.Teleport(15, 11);
         Assert.Contains(Player.GetComponent<EdgeCollider2D>(), GameObject.Find("GreatCap").GetComponent<GreatCapBehavior>().triggered);
         Assert.Null(GameObject.Find("ConscriptionCutscene"));
         Assert.True(Timer.Instance.useEventTimer);
