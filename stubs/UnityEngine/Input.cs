@@ -71,11 +71,9 @@ namespace UnityEngine.InputSystem
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
         {
-            this.name = name;
             this.binding = binding;
         }
 
-        public string name { get; }
         public bool enabled { get; private set; }
 
         public void Enable() => enabled = true;
@@ -92,7 +90,7 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, Space = 32, P = 112 }
+    public enum KeyCode { None = 0, P = 112 }
 
     public static class Input
     {
@@ -101,7 +99,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) =>
             (button == 0 ? Mouse.current.leftButton : button == 1 ? Mouse.current.rightButton : null)?.wasPressedThisFrame ?? false;
 
-        public static bool GetKeyDown(KeyCode key) =>
-            (key == KeyCode.P ? Keyboard.current.pKey : key == KeyCode.Space ? Keyboard.current.spaceKey : null)?.wasPressedThisFrame ?? false;
+        public static bool GetKeyDown(KeyCode key) => key == KeyCode.P && Keyboard.current.pKey.wasPressedThisFrame;
     }
 }

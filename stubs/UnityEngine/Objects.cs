@@ -43,8 +43,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false) { EngineHost.AddToScene(this); }
 
         internal GameObject(string name, bool asset)
@@ -55,7 +53,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf => activeSelfField;
         public bool activeInHierarchy => !destroyed && activeSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -155,9 +152,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get => parentField; set => SetParent(value, true); }
-
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {

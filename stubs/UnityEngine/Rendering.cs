@@ -14,7 +14,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
 
         /// <summary>The active camera tagged MainCamera.</summary>
@@ -60,7 +59,6 @@ namespace UnityEngine
         public bool enabled = true;
         public bool flipX, flipY;
         public int sortingOrder;
-        public Color color = Color.white;
     }
 
     public class Canvas : Behaviour

@@ -34,7 +34,7 @@ namespace UnityEngine.Tilemaps
 
     public class Tilemap : Behaviour
     {
-        public enum Orientation { XY, XZ, YX, YZ, ZX, ZY, Custom }
+        public enum Orientation { XY, XZ }
 
         readonly Dictionary<Vector3Int, TileBase> tiles = new Dictionary<Vector3Int, TileBase>();
         BoundsInt bounds;
