@@ -65,8 +65,6 @@ namespace UnityEngine
 
         internal static void Clear() => touching.Clear();
 
-        static bool HasBody(Collider2D c) => c.GetComponent<Rigidbody2D>() != null;
-
         internal static void Step(float dt)
         {
             foreach (Rigidbody2D body in EngineHost.ActiveComponents<Rigidbody2D>())
@@ -77,15 +75,20 @@ namespace UnityEngine
             }
 
             List<Collider2D> colliders = new List<Collider2D>();
+            List<bool> hasBody = new List<bool>();
             foreach (Collider2D c in EngineHost.ActiveComponents<Collider2D>())
-                if (c.enabled && !(c is TilemapCollider2D tc && tc.usedByComposite)) colliders.Add(c);
+                if (c.enabled && !(c is TilemapCollider2D tc && tc.usedByComposite))
+                {
+                    colliders.Add(c);
+                    hasBody.Add(c.GetComponent<Rigidbody2D>() != null);
+                }
 
             List<(Collider2D a, Collider2D b)> now = new List<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    if (a.gameObject == b.gameObject || !(HasBody(a) || HasBody(b))) continue;
+                    if (a.gameObject == b.gameObject || !(hasBody[i] || hasBody[j])) continue;
                     if ((a.isTrigger && a.OverlapPoint(b.transform.position)) || (b.isTrigger && b.OverlapPoint(a.transform.position)))
                         now.Add((a, b));
                 }
