@@ -58,14 +58,14 @@ public class DomainBehavior : MonoBehaviour
             // the letter.
             if(!hasAgreement && !falling){
                 playerObject.GetComponent<PlayerController>().inputLock = true;
-                letterObject.GetComponent<AgreementBehavior>().WriteAgreement(obeliskName, obeliskHeight, obeliskID);
+                letterObject.GetComponent<AgreementBehavior>().WriteAgreement(obeliskName, obeliskController.obHeight, obeliskID);
                 letterAnimator.SetTrigger("letterIn");
             }
             
             if(hasAgreement){
                 Vector3 goPosition = obeliskController.gameObject.transform.position;
                 // The scroll is raised half the obelisk's height above its base, at z 1.
-                Vector3 newpos = new Vector3(goPosition.x, goPosition.y + ((float)obeliskHeight * 0.5f), 1);
+                Vector3 newpos = new Vector3(goPosition.x, goPosition.y + ((float)obeliskController.obHeight * 0.5f), 1);
                 scrollPopup.transform.position = newpos;
                 scrollPopup.SetActive(true);
                 UpdateDebtUI();

@@ -172,8 +172,8 @@ public class ObeliskController : CursorInteractableMB
                     // Paying back lowers this obelisk's own debt; it can go below zero if more is
                     // returned than was taken.
                     playerDebt--;
-                    obTilemap.GetComponent<DomainBehavior>().UpdateDebtUI();
                     PlayerController.Instance.MakePayment(obID);
+                    obTilemap.GetComponent<DomainBehavior>().UpdateDebtUI();
 
                     PlayerController.Instance.toggleUIBlock();
                     PlayerController.Instance.audioSource.PlayOneShot(PlayerController.Instance.stonePutSound);

@@ -245,7 +245,7 @@ public class WorkerBehavior : CursorInteractableMB
     private void Update()
     {
         // Stuck Prevention
-        if (navMap.HasTile(workerGridPosition))
+        if (navMap.HasTile(workerGridPosition) && !falling)
         {
             // Cast Ray to find a free space
             Vector3Int correctPosition = GridFunctions.Instance.getNearestWalkableTile(workerGridPosition);

@@ -66,6 +66,6 @@ public class XUMovingValue
             float decelerateness = Mathf.Lerp(0.2f, 1, Mathf.InverseLerp(0, decelerateDistance, Mathf.Abs(value - targetValue)));
             speed = Mathf.MoveTowards(speed, decelerateness * nTargetSpeed, dt * acceleration);
         }
-        value = Mathf.MoveTowards(value, targetValue, speed * dt);
+        value = Mathf.MoveTowards(value, targetValue, Mathf.Abs(speed) * dt);
     }
 }

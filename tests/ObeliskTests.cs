@@ -25,6 +25,7 @@ public class ObeliskTests
     public void EnteringOrClickingADomainWithoutAnAgreementOpensTheLetter()
     {
         TestScenes.Load(1);
+        First.redrawObelisk(First.obID, 1);
         string output = WalkTo(4, 6);
         Assert.True(Player.inputLock);
         Assert.Equal("Join " + First.obName, TestScenes.Text("LetterTitle"));
@@ -103,6 +104,7 @@ public class ObeliskTests
         Assert.Equal(debt, First.playerDebt);
         Assert.False(Player.hasBlock);
         Assert.False(First.delinquent);
+        Assert.Equal(debt + " stones", TestScenes.Text("scrollText"));
         Assert.DoesNotContain(1, Player.due);
         Assert.True(TestScenes.Reachable(3, 9));
     }

@@ -89,8 +89,7 @@ public class PeopleTests
         EngineHost.Run(0.1f);
         Assert.True(worker.falling);
         Assert.False(worker.GetComponent<Collider2D>().enabled);
-        worker.transform.position = new Vector3(8, -101, 0);
-        EngineHost.Run(0.1f);
+        RunUntil(() => worker == null, 20);
         Assert.True(worker == null);
     }
 

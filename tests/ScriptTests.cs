@@ -23,6 +23,15 @@ public class ScriptTests
         }
         Assert.Equal(10, moving.value);
         Assert.Equal(0, moving.speed, 3);
+
+        moving.targetValue = -4;
+        for (int i = 0; i < 600; i++)
+        {
+            moving.Update(0.02f);
+            Assert.True(moving.value <= previous && moving.value >= -4);
+            previous = moving.value;
+        }
+        Assert.Equal(-4, moving.value);
     }
 
     [Fact]
