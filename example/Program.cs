@@ -119,11 +119,25 @@ public static class Program
         GameObject groundObject = GameObject.Find("Ground");
         if (groundObject != null) Level(screen, groundObject.GetComponent<Tilemap>());
         else if (Cursor.current != null) screen.Append("cursor: " + Cursor.current.name + "\n");
+        if (groundObject == null) Desktop(screen);
         foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
             if (text.enabled) screen.Append(text.name + ": " + text.text.Replace("\n", " / ") + "\n");
         foreach (InputField field in UnityEngine.Object.FindObjectsOfType<InputField>())
             screen.Append(field.name + ": " + field.text.Replace("\n", " / ") + "\n");
         return screen.ToString();
+    }
+
+    static void Desktop(StringBuilder screen)
+    {
+        string At(Component c)
+        {
+            Vector2 p = c.GetComponent<RectTransform>().anchoredPosition;
+            return " at (" + p.x.ToString(CultureInfo.InvariantCulture) + ", " + p.y.ToString(CultureInfo.InvariantCulture) + ")";
+        }
+        foreach (IconBehavior icon in UnityEngine.Object.FindObjectsOfType<IconBehavior>())
+            screen.Append("icon " + icon.name + At(icon) + (icon.icon.GetComponent<Image>().sprite == icon.selectedSprite ? ", selected" : "") + "\n");
+        foreach (WindowBehavior window in UnityEngine.Object.FindObjectsOfType<WindowBehavior>())
+            screen.Append("window " + window.name + At(window) + "\n");
     }
 
     static void Level(StringBuilder screen, Tilemap ground)
