@@ -14,24 +14,21 @@ public class ScriptTests
         for (int i = 0; i < 50; i++) moving.Update(0.02f);
         Assert.Equal(0, moving.value);
 
-        float previous = 0;
-        for (int i = 0; i < 600; i++)
+        // Each step moves the value toward the target and never past it; it ends holding the target.
+        void EasesTo(float target)
         {
-            moving.Update(0.02f);
-            Assert.True(moving.value >= previous && moving.value <= 10);
-            previous = moving.value;
+            moving.targetValue = target;
+            for (int i = 0; i < 600; i++)
+            {
+                float previous = moving.value;
+                moving.Update(0.02f);
+                Assert.InRange(moving.value, System.Math.Min(previous, target), System.Math.Max(previous, target));
+            }
+            Assert.Equal(target, moving.value);
         }
-        Assert.Equal(10, moving.value);
+        EasesTo(10);
         Assert.Equal(0, moving.speed, 3);
-
-        moving.targetValue = -4;
-        for (int i = 0; i < 600; i++)
-        {
-            moving.Update(0.02f);
-            Assert.True(moving.value <= previous && moving.value >= -4);
-            previous = moving.value;
-        }
-        Assert.Equal(-4, moving.value);
+        EasesTo(-4);
     }
 
     [Fact]
