@@ -80,7 +80,8 @@ public class CanvasUI : CursorInteractableMB
         // Elements hidden while hovered never fire PointerExit, so they are pruned here; iterating
         // backwards keeps indices valid while removing.
         for (int i = allHovered.Count - 1; i >= 0; i--) if (!allHovered[i].gameObject.activeInHierarchy) allHovered.RemoveAt(i);
-        // Refreshed every frame so the sprite matches workMode even when it is changed elsewhere.
-        refreshWorkingButtonVisuals();
+        // Refreshed every frame so the sprite matches workMode even when it is changed elsewhere,
+        // except while the button is held down and shows its pressed sprite.
+        if (workingButton.sprite != workingModeBtnPressedSprite) refreshWorkingButtonVisuals();
     }
 }

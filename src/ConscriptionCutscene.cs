@@ -51,7 +51,11 @@ public class ConscriptionCutscene : MonoBehaviour
         StartCoroutine(floppyLoad());
         Debug.Log("advancing to the next scene...");
         // LoadScene runs right away, so the three-second watch cursor coroutine stops with this
-        // object when the scene unloads.
+        // object when the scene unloads; OnDestroy puts the cursor back.
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex-1);
+    }
+
+    void OnDestroy(){
+        Cursor.SetCursor(null, new Vector2(0, 0), cursorMode);
     }
 }

@@ -17,9 +17,9 @@ public class CursorInteractableMB : MonoBehaviour
         Vector2 mousePos = Camera.main.ScreenToWorldPoint(mousePosInput);
 
         foreach (Collider2D collider in interactionColliders) {
-            // A null entry ends the search at once, so colliders listed after it are never tested.
+            // A null entry is skipped, and the colliders listed after it are still tested.
             if (collider == null) {
-                return false;
+                continue;
             }
 
             else if (collider.OverlapPoint(mousePos)) {

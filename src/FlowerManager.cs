@@ -29,7 +29,11 @@ public class FlowerManager : MonoBehaviour
 
     public static void Register(FlowerController flower)
     {
-        AllFlowers.Add(flower);
+        // A flower made by RefreshAllFlowers registers again in its own Start.
+        if (!AllFlowers.Contains(flower))
+        {
+            AllFlowers.Add(flower);
+        }
     }
 
     public void Propagate(){
@@ -67,7 +71,14 @@ public class FlowerManager : MonoBehaviour
     {
                 Debug.Log("Refreshing flowers");
         // The list is rebuilt from scratch by scanning the tilemap, spawning a new flower object
-        // for every roseBlock tile.
+        // for every roseBlock tile in place of the old ones.
+        foreach (FlowerController flower in AllFlowers)
+        {
+            if (flower != null)
+            {
+                Destroy(flower.gameObject);
+            }
+        }
         AllFlowers.Clear();
         Vector3Int s = new Vector3Int(groundMap.origin.x, groundMap.origin.y, 0);
 

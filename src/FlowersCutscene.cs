@@ -57,7 +57,11 @@ public class FlowersCutscene : MonoBehaviour
         StartCoroutine(floppyLoad());
         Debug.Log("advancing to the next scene...");
         // The previous build index is loaded at once, so the watch cursor coroutine ends with the
-        // scene.
+        // scene; OnDestroy puts the cursor back.
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex-1);
+    }
+
+    void OnDestroy(){
+        Cursor.SetCursor(null, new Vector2(0, 0), cursorMode);
     }
 }

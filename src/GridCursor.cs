@@ -39,7 +39,7 @@ public class GridCursor : CursorInteractableMB
 
 
     /// <summary>
-    /// The list is static, so it outlives a scene reload, and it is never cleared.
+    /// The list is static, so it outlives a scene reload; Update drops the destroyed entries.
     /// </summary>
     private static List<CursorInteractableMB> AllInteractables = new List<CursorInteractableMB>();
     private Sprite[] cursorSpritesOrdered;
@@ -124,6 +124,9 @@ public class GridCursor : CursorInteractableMB
 
         CursorInteractableMB overridingWalkInteractable = null;
         OverridingWalk = false;
+
+        // Interactables of an unloaded scene, or destroyed since, compare equal to null.
+        AllInteractables.RemoveAll(interactable => interactable == null);
 
 
         bool takingAllowed = true;

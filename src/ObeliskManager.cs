@@ -84,7 +84,7 @@ public class ObeliskManager : MonoBehaviour
 
     void Start()
     {
-        List< ObeliskController> ObeliskInstances = new List<ObeliskController>();
+        List< ObeliskController> ObeliskInstances = AllObelisks;
         Debug.Log("There are " + ObeliskInstances.Count + " obelisks");
     }
     void OnDestroy()

@@ -177,7 +177,7 @@ public class PlayerController : MonoBehaviour
 
     /// <summary>
     /// Takes the block at a cell: layer 1 of stackMap if present, otherwise the ground tile.
-    /// Refused with a sound when layer 2 is occupied.
+    /// Refused with a sound when layer 2 is occupied or the cell is a hole.
     /// </summary>
     public void getBlock(Vector3Int gridPosition)
     {
@@ -186,7 +186,8 @@ public class PlayerController : MonoBehaviour
             Vector3Int abovePosition = new Vector3Int(gridPosition.x, gridPosition.y, 1);     //Which layer/constraints are present
             Vector3Int above2Position = new Vector3Int(gridPosition.x, gridPosition.y, 2);
 
-            if (stackMap.HasTile(above2Position) != true)   //3rd layer isn't blocked - make sure theres nothing above
+            if (stackMap.HasTile(above2Position) != true   //3rd layer isn't blocked - make sure theres nothing above
+                && (stackMap.HasTile(abovePosition) || groundMap.HasTile(gridPosition)))   //and there is a block to take
             {
                 if (stackMap.HasTile(abovePosition) == true)   //We're taking from a stack
                 {
@@ -206,6 +207,8 @@ public class PlayerController : MonoBehaviour
                     // toggleUIBlock reads carriedTile, so it must be assigned before this point.
                     stackMap.SetTile(abovePosition, null);     //remove the block
                     audioSource.PlayOneShot(stoneGetSound);
+                    pathfindingGrid.SetNavTileBlocked(gridPosition, false); //the ground under it is walkable again
+                    navMap.SetTile(gridPosition, null);
                     toggleUIBlock();
                 }
                 else         //We're taking from the ground
@@ -292,8 +295,8 @@ public class PlayerController : MonoBehaviour
 
         walkToLocation(gridCoords);
 
-        // haveReachedDestination is only set by FixedUpdate once the path runs out of points; if
-        // no path is ever generated, this loop keeps waiting.
+        // haveReachedDestination is set by FixedUpdate once the path runs out of points, or by
+        // flipWalkingSprite when no path is kept.
         while (!haveReachedDestination)
         {
             yield return null;
@@ -432,7 +435,7 @@ public class PlayerController : MonoBehaviour
         if (!succeeded)
         {
             pathfinder.Reset();
-            haveReachedDestination = false;
+            haveReachedDestination = true;
         }
         while (succeeded && pathfinder.IsGenerated() == false)      //wait for path to be done calculating. When this is done - rb.velocity should start the animation below.
         {
@@ -442,6 +445,7 @@ public class PlayerController : MonoBehaviour
         {
             Debug.Log("Path request too far!!!");
             pathfinder.Reset();
+            haveReachedDestination = true;
         }
 
     }

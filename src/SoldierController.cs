@@ -78,6 +78,7 @@ public class SoldierController : CursorInteractableMB
     // Start is called before the first frame update
     IEnumerator Start()
     {
+        victim = null;
         //This needs to happen after the RNG is seeded - because... reasons
         yield return new WaitForSeconds(.1f); 
         GameObject pathingGrid = GameObject.Find("Grid");
@@ -99,8 +100,6 @@ public class SoldierController : CursorInteractableMB
         footstepAudioSource.clip = footstepSound;
         footstepAudioSource.loop = true;
         footstepAudioSource.Stop();
-
-        victim = null;
 
 
 
@@ -198,7 +197,7 @@ public class SoldierController : CursorInteractableMB
             target = victim.transform.position;
         }
         
-        if (groundMap.HasTile(soldierPositionZ) == false && !falling)
+        if (groundMap.HasTile(soldierPositionZ) == false && !falling && rb != null)
         {
             Debug.Log("There's no ground at location " + soldierPositionZ);
             fall();

@@ -41,6 +41,8 @@ public class UWRExample : MonoBehaviour
             toPop = www.downloadHandler.text;
         }
 
+        www.Dispose();
+
         // If the request fails, the field shows defaultText.
         _inputField.text = toPop;
     }
@@ -75,6 +77,7 @@ public class UWRExample : MonoBehaviour
         {
             Debug.Log(www.downloadHandler.text);
         }
+        www.Dispose();
         saveButton?.gameObject.SetActive(true); // "showing" the save button on initializing the input-field for the user/player
     }
 

@@ -333,8 +333,9 @@ public class WorkerBehavior : CursorInteractableMB
         // Check if we're falling
 
         Vector3Int down = new Vector3Int(workerGridPosition.x, workerGridPosition.y, 0);
-        // The falling flag makes fall run only once.
-        if (!groundMap.HasTile(down) && !falling)
+        // The falling flag makes fall run only once; rb is null until Start has assigned it and the
+        // renderers that fall needs.
+        if (!groundMap.HasTile(down) && !falling && rb != null)
         {
             fall();
         }

@@ -136,6 +136,10 @@ public class PlayerTests
         Assert.Contains("[audio] nope", output);
         Assert.False(Player.hasBlock);
         Assert.True(ground.HasTile(TestScenes.Cell(6, 5)));
+
+        // A hole has nothing to take.
+        Assert.Contains("[audio] nope", TestScenes.Output(() => TestScenes.Click(8, 6)));
+        Assert.False(Player.hasBlock);
     }
 
     [Fact]
@@ -150,6 +154,16 @@ public class PlayerTests
         Assert.Equal("block", stacks.GetTile(TestScenes.Cell(8, 6, 1)).name);
         Assert.False(Player.hasBlock);
         Assert.False(TestScenes.Reachable(8, 6));
+
+        // Taking a stack back opens its cell again, as does taking one the level starts with.
+        TestScenes.Click(8, 6);
+        Assert.True(TestScenes.Reachable(8, 6));
+        Player.toggleUIBlock();
+        TestScenes.Teleport(9, 8);
+        TestScenes.Click(9, 9);
+        Assert.True(Player.hasBlock);
+        Assert.True(TestScenes.Reachable(9, 9));
+        Player.toggleUIBlock();
 
         TestScenes.Teleport(5, 5);
         Player.toggleUIBlock();
@@ -178,6 +192,18 @@ public class PlayerTests
         Assert.Equal(TestScenes.Cell(10, 8), TestScenes.PlayerCell);
         Assert.True(Player.hasBlock);
         Assert.Null(TestScenes.Map("Stacks").GetTile(TestScenes.Cell(10, 9, 1)));
+
+        // One too far away is dropped for good: a later walk to the cell beside it takes nothing.
+        Player.toggleUIBlock();
+        TestScenes.Teleport(9, 11);
+        TestScenes.Click(9, 11, right: true);
+        TestScenes.Click(0, 0);
+        TestScenes.Teleport(0, 3);
+        TestScenes.Click(0, 1);
+        EngineHost.Run(2);
+        Assert.Equal(TestScenes.Cell(0, 1), TestScenes.PlayerCell);
+        Assert.False(Player.hasBlock);
+        Assert.True(TestScenes.Map("Ground").HasTile(TestScenes.Cell(0, 0)));
     }
 
     [Fact]
@@ -199,12 +225,17 @@ public class PlayerTests
 
         PlayerController fallen = Player;
         Player.changeDebt(50);
+        ExecuteEvents.Execute(GameObject.Find("WorkButton"), new PointerEventData(), ExecuteEvents.pointerEnterHandler);
         TestScenes.Click(5, 5);
         EngineHost.Frame();
         Assert.NotSame(fallen, Player);
         Assert.False(GameController.gameOver);
         Assert.Equal("0", TestScenes.Text("Debt"));
         Assert.True(TestScenes.Map("Ground").HasTile(TestScenes.Cell(7, 5)));
+        // The old game's HUD, hovered when it ended, takes no click in the fresh one.
+        TestScenes.Click(8, 5);
+        EngineHost.Run(1);
+        Assert.Equal(TestScenes.Cell(8, 5), TestScenes.PlayerCell);
 
         Player.transform.position = new Vector3(7, -41, 0);
         EngineHost.Frame();

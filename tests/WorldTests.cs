@@ -22,11 +22,11 @@ public class WorldTests
         return ground.cellBounds.allPositionsWithin.Where(c => ground.GetTile(c)?.name == "roseBlock").OrderBy(c => c.x * 100 + c.y).ToList();
     }
 
-    static void EndsOnTheDesktopWithTheWatchCursor()
+    static void EndsOnTheDesktopWithTheArrowCursor()
     {
         EngineHost.Run(3);
         Assert.Equal("Desktop", SceneManager.GetActiveScene().name);
-        Assert.Equal("watch", Cursor.current.name);
+        Assert.Null(Cursor.current);
     }
 
     class EnableCounter : MonoBehaviour
@@ -45,6 +45,9 @@ public class WorldTests
         // Every flower with room has its turn in the cycle, not only the first to grow.
         Assert.True(Roses().Count > 3);
         Assert.Equal(Roses(), FlowerCells());
+        // One flower a rose, counted once: the old flowers go when the list is rebuilt.
+        Assert.Equal(Roses().Count, FlowerManager.AllFlowers.Count);
+        Assert.Equal(Roses().Count, Object.FindObjectsOfType<FlowerController>().Length);
 
         TestScenes.Teleport(10, 8);
         TestScenes.Click(10, 8, right: true);
@@ -79,7 +82,7 @@ public class WorldTests
         Assert.Equal(2, logo.enables);
         Assert.Equal("Thank you for Playing", TestScenes.Text("MessageText"));
 
-        EndsOnTheDesktopWithTheWatchCursor();
+        EndsOnTheDesktopWithTheArrowCursor();
     }
 
     [Fact]
@@ -172,7 +175,7 @@ public class WorldTests
         Assert.Equal("You have been conscripted", TestScenes.Text("MessageText"));
         EngineHost.Run(3);
         Assert.Equal("Game Over", TestScenes.Text("MessageText"));
-        EndsOnTheDesktopWithTheWatchCursor();
+        EndsOnTheDesktopWithTheArrowCursor();
     }
 
     [Fact]

@@ -61,5 +61,7 @@ namespace UnityEngine.Networking
                 isNetworkError = true;
             }
         }));
+
+        public void Dispose() => request.Dispose();
     }
 }
