@@ -118,8 +118,7 @@ public static class Program
         StringBuilder screen = new StringBuilder("scene: " + SceneManager.GetActiveScene().name + "\n");
         GameObject groundObject = GameObject.Find("Ground");
         if (groundObject != null) Level(screen, groundObject.GetComponent<Tilemap>());
-        else if (Cursor.current != null) screen.Append("cursor: " + Cursor.current.name + "\n");
-        if (groundObject == null) Desktop(screen);
+        else Desktop(screen);
         foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
             if (text.enabled) screen.Append(text.name + ": " + text.text.Replace("\n", " / ") + "\n");
         foreach (InputField field in UnityEngine.Object.FindObjectsOfType<InputField>())
@@ -129,6 +128,7 @@ public static class Program
 
     static void Desktop(StringBuilder screen)
     {
+        if (Cursor.current != null) screen.Append("cursor: " + Cursor.current.name + "\n");
         string At(Component c)
         {
             Vector2 p = c.GetComponent<RectTransform>().anchoredPosition;
