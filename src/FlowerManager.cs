@@ -82,12 +82,11 @@ public class FlowerManager : MonoBehaviour
         AllFlowers.Clear();
         Vector3Int s = new Vector3Int(groundMap.origin.x, groundMap.origin.y, 0);
 
-        // The scan runs from minus size to size on each axis, covering cells on both sides of
-        // zero.
-        for (int x = -groundMap.size.x; x < groundMap.size.x; x++)
+        // The scan covers the map's bounds, from origin to origin plus size on each axis.
+        for (int x = groundMap.origin.x; x < groundMap.origin.x + groundMap.size.x; x++)
                 {
 
-                    for (int y = -groundMap.size.y; y < groundMap.size.y; y++)
+                    for (int y = groundMap.origin.y; y < groundMap.origin.y + groundMap.size.y; y++)
                     {
                         s.x = x;
                         s.y = y;

@@ -56,9 +56,10 @@ public class GameController : MonoBehaviour
 
         Timer.Instance.useEventTimer = true; 
 
-        // look throughout the grid
-        for (int x = -groundMap.size.x; x < groundMap.size.x; x++) {
-            for (int y = -groundMap.size.y; y < groundMap.size.y; y++) {
+        // look throughout the grid, and as many cells again before its origin, so the empty cells
+        // around the map are marked too
+        for (int x = groundMap.origin.x - groundMap.size.x; x < groundMap.origin.x + groundMap.size.x; x++) {
+            for (int y = groundMap.origin.y - groundMap.size.y; y < groundMap.origin.y + groundMap.size.y; y++) {
                 Vector3Int coords = new Vector3Int(groundMap.origin.x, groundMap.origin.y, 0);
                 coords.x = x;
                 coords.y = y;
@@ -215,8 +216,8 @@ public class GameController : MonoBehaviour
     /// kinds. This runs after obelisk growth, so the blocks it places count too.
     /// </summary>
     public void SetObstacles() {
-        for (int x = -groundMap.size.x; x < groundMap.size.x; x++) {
-            for (int y = -groundMap.size.y; y < groundMap.size.y; y++) {
+        for (int x = groundMap.origin.x; x < groundMap.origin.x + groundMap.size.x; x++) {
+            for (int y = groundMap.origin.y; y < groundMap.origin.y + groundMap.size.y; y++) {
                 Vector3Int stairCoords = new Vector3Int(groundMap.origin.x, groundMap.origin.y, 0);
                 stairCoords.x = x;
                 stairCoords.y = y;
@@ -239,8 +240,8 @@ public class GameController : MonoBehaviour
     /// Clears nav cells at z=0, the layer the rest of the code reads and writes nav at.
     /// </summary>
     public void ResetNav() {
-        for (int x = -navMap.size.x; x < navMap.size.x; x++) {
-            for (int y = -navMap.size.y; y < navMap.size.y; y++) {
+        for (int x = navMap.origin.x; x < navMap.origin.x + navMap.size.x; x++) {
+            for (int y = navMap.origin.y; y < navMap.origin.y + navMap.size.y; y++) {
                 Vector3Int stairCoords = new Vector3Int(navMap.origin.x, navMap.origin.y, 0);
                 stairCoords.x = x;
                 stairCoords.y = y;

@@ -137,10 +137,9 @@ public class StairwayManager : MonoBehaviour
             Destroy(stairs);
         }
         Vector3Int stair_pos = stacksMap.origin;
-        // The scan runs from -size to size-1 on each axis and ignores origin. For example, size.x
-        // 10 scans x from -10 to 9. Cells outside that range are never found.
-        for (int x = -stacksMap.size.x; x < stacksMap.size.x; x++) {
-            for (int y = -stacksMap.size.y; y < stacksMap.size.y; y++) {
+        // The scan covers the map's bounds, from origin to origin plus size on each axis.
+        for (int x = stacksMap.origin.x; x < stacksMap.origin.x + stacksMap.size.x; x++) {
+            for (int y = stacksMap.origin.y; y < stacksMap.origin.y + stacksMap.size.y; y++) {
                 stair_pos.x = x;
                 stair_pos.y = y;
                 stair_pos.z = 1;
@@ -167,9 +166,9 @@ public class StairwayManager : MonoBehaviour
 
         // Loop through all the tiles and check for start tiles
         Vector3Int tpos = stacksMap.origin;
-        for (int x = -stacksMap.size.x; x < stacksMap.size.x; x++)
+        for (int x = stacksMap.origin.x; x < stacksMap.origin.x + stacksMap.size.x; x++)
         {
-            for (int y = -stacksMap.size.y; y < stacksMap.size.y; y++)
+            for (int y = stacksMap.origin.y; y < stacksMap.origin.y + stacksMap.size.y; y++)
             {
                 tpos.x = x;
                 tpos.y = y;
