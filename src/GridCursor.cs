@@ -112,15 +112,15 @@ public class GridCursor : CursorInteractableMB
         playerGridPosition = groundMap.WorldToCell(playerPosition);
 
         Vector2 mousePos = mouseInput.Mouse.MousePosition.ReadValue<Vector2>();
-        Vector2 fpsMousePos = Camera.main.ScreenToWorldPoint(mousePos);
-        Vector3Int mouseOverGridPos = groundMap.WorldToCell(fpsMousePos);
+        Vector2 mouseWorldPos = Camera.main.ScreenToWorldPoint(mousePos);
+        Vector3Int mouseOverGridPos = groundMap.WorldToCell(mouseWorldPos);
 
         bool left = Mouse.current.leftButton.wasPressedThisFrame;
         bool right = Mouse.current.rightButton.wasPressedThisFrame;
 
         CursorType cursorToUse = CursorType.Arrow;
 
-        transform.position = fpsMousePos;
+        transform.position = mouseWorldPos;
 
         CursorInteractableMB overridingWalkInteractable = null;
         OverridingWalk = false;
@@ -247,7 +247,7 @@ public class GridCursor : CursorInteractableMB
                         else {
 
                             // for not overriding, we walk to a PLACE and do that action when we arrive
-                            PlayerController.Instance.walkToAndTakeSpace(fpsMousePos);
+                            PlayerController.Instance.walkToAndTakeSpace(mouseWorldPos);
                         }
                     }
                 }
@@ -283,8 +283,8 @@ public class GridCursor : CursorInteractableMB
     bool walkableSquareHovered() {
 
         Vector2 mousePos = mouseInput.Mouse.MousePosition.ReadValue<Vector2>();
-        Vector2 fpsMousePos = Camera.main.ScreenToWorldPoint(mousePos);
-        Vector3Int mouseOverGridPos = groundMap.WorldToCell(fpsMousePos);
+        Vector2 mouseWorldPos = Camera.main.ScreenToWorldPoint(mousePos);
+        Vector3Int mouseOverGridPos = groundMap.WorldToCell(mouseWorldPos);
 
         bool walkableSquareHovered = false;
 

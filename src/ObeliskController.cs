@@ -51,23 +51,23 @@ public class ObeliskController : CursorInteractableMB
 
     public bool isMouseHovered()
     {
-        Collider2D oboCollider;
+        Collider2D domainCollider;
 
         try
         {
-            oboCollider = obTilemap.GetComponent<CompositeCollider2D>();
+            domainCollider = obTilemap.GetComponent<CompositeCollider2D>();
         }
         catch
         {
             return false;   
         }
         
-        Vector2 mouseScreenPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        if(oboCollider != null)
+        Vector2 mouseWorldPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        if(domainCollider != null)
         {
             // Hit-testing uses the composite collider on the obelisk's own tilemap, so the hover
             // area is the drawn domain, not this object's transform.
-            return oboCollider.OverlapPoint(mouseScreenPosition);
+            return domainCollider.OverlapPoint(mouseWorldPosition);
         }
         return false;
     }

@@ -66,10 +66,10 @@ public class SoldierController : CursorInteractableMB
             return false;
         }
 
-        Vector2 TempShadvar = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        Vector2 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         if (soldierCollider != null)
         {
-            return soldierCollider.OverlapPoint(TempShadvar);
+            return soldierCollider.OverlapPoint(mousePos);
         }
 
         return false;
