@@ -12,7 +12,7 @@ using UnityEngine.EventSystems;
 /// </summary>
 public class ObeliskController : CursorInteractableMB
 {
-    SimplePathFinding2D pf;
+    SimplePathFinding2D pathfindingGrid;
     GameObject playerObject;
     public GameObject letterObject;
 
@@ -149,8 +149,8 @@ public class ObeliskController : CursorInteractableMB
 
     public override void doInteraction()
     {
-        GridCursor.CursorType overrideMe = GridCursor.CursorType.Null;
-        if (hasInteractionThatOverridesWalkOrWorkAtCurrentMousePos(ref overrideMe))
+        GridCursor.CursorType overrideCursorSprite = GridCursor.CursorType.Null;
+        if (hasInteractionThatOverridesWalkOrWorkAtCurrentMousePos(ref overrideCursorSprite))
         {
             if(walkingInNonAgreedObeliskZone())
             {
@@ -217,7 +217,7 @@ public class ObeliskController : CursorInteractableMB
         obTilemap.tag = "ObeliskTilemap";
         overlayTilemap = GameObject.Find("Overlays").GetComponent<Tilemap>();
         playerObject = GameObject.FindWithTag("Player");
-        pf = GameObject.Find("Grid").GetComponent<SimplePathFinding2D>();
+        pathfindingGrid = GameObject.Find("Grid").GetComponent<SimplePathFinding2D>();
         letterObject = GameObject.Find("Letter");
         letterAnimator = letterObject.GetComponent<Animator>();
         InitializeObelisk();
@@ -233,7 +233,7 @@ public class ObeliskController : CursorInteractableMB
         TilemapRenderer tilemapRenderer = tilemapGameObject.AddComponent<TilemapRenderer>();
         TilemapCollider2D tilemapCollider = tilemapGameObject.AddComponent<TilemapCollider2D>();
         Rigidbody2D rb = tilemapGameObject.AddComponent<Rigidbody2D>();
-        CompositeCollider2D colliderCompositeCollider = tilemapGameObject.AddComponent<CompositeCollider2D>();
+        CompositeCollider2D compositeCollider = tilemapGameObject.AddComponent<CompositeCollider2D>();
         DomainBehavior domainBehavior = tilemapGameObject.AddComponent<DomainBehavior>();
 
         domainBehavior.obeliskID = obID;
@@ -251,8 +251,8 @@ public class ObeliskController : CursorInteractableMB
         // whole domain.
         tilemapCollider.usedByComposite = true;
         rb.constraints = RigidbodyConstraints2D.FreezeAll;
-        colliderCompositeCollider.isTrigger = true;
-        colliderCompositeCollider.geometryType = CompositeCollider2D.GeometryType.Polygons;
+        compositeCollider.isTrigger = true;
+        compositeCollider.geometryType = CompositeCollider2D.GeometryType.Polygons;
 
         return tilemap;
     }
@@ -316,54 +316,53 @@ public class ObeliskController : CursorInteractableMB
     /// </summary>
     public void redrawObelisk(int id, int heightMod)
     {
-        ObeliskController b = ObeliskManager.GetByID(id); 
-        int tempHeight = b.obHeight;
-        int newHeight = b.obHeight + heightMod;
+        ObeliskController obelisk = ObeliskManager.GetByID(id); 
+        int oldHeight = obelisk.obHeight;
+        int newHeight = obelisk.obHeight + heightMod;
         if(newHeight > 0)
         { 
-            b.obHeight = newHeight;
+            obelisk.obHeight = newHeight;
             //Remove the old stacks array
-            Vector3Int si = new Vector3Int(b.obCoords.x, b.obCoords.y, b.obCoords.z + 1);
+            Vector3Int blockCoords = new Vector3Int(obelisk.obCoords.x, obelisk.obCoords.y, obelisk.obCoords.z + 1);
 
             //remove stone
-            stacksMap.SetTile(si, null);
+            stacksMap.SetTile(blockCoords, null);
             // The old stack is cleared using the old height, before the new one is drawn, so no
             // leftover blocks sit above a shorter tower.
-            for (int i = 1; i <= tempHeight - 1; i++)
+            for (int i = 1; i <= oldHeight - 1; i++)
             {
-                Vector3Int position = new Vector3Int(b.obCoords.x, b.obCoords.y, i + 1);
+                Vector3Int position = new Vector3Int(obelisk.obCoords.x, obelisk.obCoords.y, i + 1);
                 stacksMap.SetTile(position, null);
             }
-            Vector3Int sj = new Vector3Int(b.obCoords.x, b.obCoords.y, tempHeight + 1);
-            stacksMap.SetTile(sj, null);
+            Vector3Int capCoords = new Vector3Int(obelisk.obCoords.x, obelisk.obCoords.y, oldHeight + 1);
+            stacksMap.SetTile(capCoords, null);
 
-            stacksMap.SetTile(si, block);
+            stacksMap.SetTile(blockCoords, block);
             //Add a new stacks array
             for (int i = 1; i <= newHeight - 1; i++)
             {
-                Vector3Int position = new Vector3Int(b.obCoords.x, b.obCoords.y, i + 1);
+                Vector3Int position = new Vector3Int(obelisk.obCoords.x, obelisk.obCoords.y, i + 1);
                 stacksMap.SetTile(position, stackBlock);
             }
 
-            sj = new Vector3Int(b.obCoords.x, b.obCoords.y, b.obHeight + 1);
-            stacksMap.SetTile(sj, capStone);
+            capCoords = new Vector3Int(obelisk.obCoords.x, obelisk.obCoords.y, obelisk.obHeight + 1);
+            stacksMap.SetTile(capCoords, capStone);
 
             // Clears as many shadow rows as the old height, more than AddShadow drew, so every old
             // shadow row is gone.
-            int threshhold = tempHeight;
-            for (int i = 0; i <= threshhold; i++)
+            for (int i = 0; i <= oldHeight; i++)
             {
-                Vector3Int posA = new Vector3Int(b.obCoords.x, b.obCoords.y - i, 1);
-                Vector3Int posB = new Vector3Int(b.obCoords.x, b.obCoords.y - i, 0);
+                Vector3Int posA = new Vector3Int(obelisk.obCoords.x, obelisk.obCoords.y - i, 1);
+                Vector3Int posB = new Vector3Int(obelisk.obCoords.x, obelisk.obCoords.y - i, 0);
                 ground = groundMap.GetTile<Tile>(posB);
                 overlayTilemap.SetTile(posA, null);
             }
-            overlayTilemap.SetTile(new Vector3Int(obCoords.x, obCoords.y - threshhold, 1), null);
+            overlayTilemap.SetTile(new Vector3Int(obCoords.x, obCoords.y - oldHeight, 1), null);
 
-            Vector3Int domainPosition = b.obCoords;
+            Vector3Int domainPosition = obelisk.obCoords;
             // The old domain is erased with the old radius, because a smaller new domain would not
             // overwrite its outer tiles.
-            int radius = tempHeight / 2;
+            int radius = oldHeight / 2;
             // If the value is even, round it up to the nearest odd value
             if (radius % 2 == 0)
             {
@@ -371,9 +370,9 @@ public class ObeliskController : CursorInteractableMB
             }
             
             domainPosition.z = 1;
-            for (int i = b.obCoords.x - radius; i < b.obCoords.x + radius; i++)
+            for (int i = obelisk.obCoords.x - radius; i < obelisk.obCoords.x + radius; i++)
             {
-                for (int j = b.obCoords.y - radius; j < b.obCoords.y + radius; j++)
+                for (int j = obelisk.obCoords.y - radius; j < obelisk.obCoords.y + radius; j++)
                 {
                     domainPosition.x = i;
                     domainPosition.y = j;
@@ -402,12 +401,11 @@ public class ObeliskController : CursorInteractableMB
 
     public void BlockDomainToggle(int id, bool isLocked)
     {
-        ObeliskController b = ObeliskManager.GetByID(id);
+        ObeliskController obelisk = ObeliskManager.GetByID(id);
         
-        Vector3Int domainPosition = b.obCoords;
-        int lobHeight = b.obHeight;
+        Vector3Int domainPosition = obelisk.obCoords;
 
-        int radius = lobHeight / 2;
+        int radius = obelisk.obHeight / 2;
         // If the value is even, round it up to the nearest odd value
         if (radius % 2 == 0)
         {
@@ -419,9 +417,9 @@ public class ObeliskController : CursorInteractableMB
         // radius 3 becomes 2.
         radius--;
         
-        for (int i = b.obCoords.x - radius; i < b.obCoords.x + radius; i++)
+        for (int i = obelisk.obCoords.x - radius; i < obelisk.obCoords.x + radius; i++)
         {
-            for (int j = b.obCoords.y - radius; j < b.obCoords.y + radius; j++)
+            for (int j = obelisk.obCoords.y - radius; j < obelisk.obCoords.y + radius; j++)
             {
                 domainPosition.x = i;
                 domainPosition.y = j;
@@ -431,11 +429,11 @@ public class ObeliskController : CursorInteractableMB
                 {
                     if (isLocked)
                     {
-                        pf.SetNavTileBlocked(groundPosition, true);
+                        pathfindingGrid.SetNavTileBlocked(groundPosition, true);
                     }
                     else
                     {
-                        pf.SetNavTileBlocked(groundPosition, false);
+                        pathfindingGrid.SetNavTileBlocked(groundPosition, false);
                         // Unlocking also clears the Nav tile at the ground position.
                         navMap.SetTile(groundPosition, null);
                     }
@@ -443,16 +441,15 @@ public class ObeliskController : CursorInteractableMB
             }
         }
         // The obelisk's own cell stays blocked whether the zone is locked or not.
-        pf.SetNavTileBlocked(b.obCoords, true);
+        pathfindingGrid.SetNavTileBlocked(obelisk.obCoords, true);
     }
     void Update()
     {
         var distance = transform.position - PlayerController.Instance.transform.position;
         distance.z = 0;
-        // This is the plain distance, not squared; volume is full within maxVolumeDistance and
-        // silent beyond minVolumeDistance.
-        float distanceSqr = distance.magnitude;
-        obAudio.volume = Mathf.InverseLerp(minVolumeDistance, maxVolumeDistance, distanceSqr);
+        // Volume is full within maxVolumeDistance and silent beyond minVolumeDistance.
+        float playerDistance = distance.magnitude;
+        obAudio.volume = Mathf.InverseLerp(minVolumeDistance, maxVolumeDistance, playerDistance);
 
         // Pausing at zero volume lets a track resume from where it was when the player comes back
         // into range.
@@ -492,15 +489,15 @@ public class ObeliskController : CursorInteractableMB
     {
         // Block sits one level above the base; stack blocks fill levels 2..height, and the cap
         // sits at height + 1.
-        Vector3Int si = new Vector3Int(coords.x, coords.y, coords.z + 1);
-        stacksMap.SetTile(si, block);
+        Vector3Int blockCoords = new Vector3Int(coords.x, coords.y, coords.z + 1);
+        stacksMap.SetTile(blockCoords, block);
         for (int i = 1; i <= height - 1; i++)
         {
             Vector3Int position = new Vector3Int(coords.x, coords.y, i + 1);
             stacksMap.SetTile(position, stackBlock);
         }
 
-        Vector3Int sj = new Vector3Int(coords.x, coords.y, height + 1);
-        stacksMap.SetTile(sj, capStone);
+        Vector3Int capCoords = new Vector3Int(coords.x, coords.y, height + 1);
+        stacksMap.SetTile(capCoords, capStone);
     }
 }
