@@ -73,8 +73,8 @@ public class GameController : MonoBehaviour
                         navMap.SetTile(coords, pathStop);
  
                         // Random.Range with ints excludes the upper bound, so heights are 6 to 9.
-                        int randomNumber = Random.Range(6, 10);
-                        GrowObelisk(coords, randomNumber, i);
+                        int height = Random.Range(6, 10);
+                        GrowObelisk(coords, height, i);
                         numberOfObelisks++;
                         // Numbering starts at 1 because 0 is used for the map borders.
                         i += 1; //  obelisk numbers should be one off each other, starting at 1 (map borders are 0)
@@ -187,17 +187,14 @@ public class GameController : MonoBehaviour
         GameObject newObelisk = Instantiate(obelisk, worldLocation, Quaternion.identity);
         ObeliskController obeliskController = newObelisk.GetComponent<ObeliskController>();
 
-        string oName = NameObelisk(); 
-
-         
-        obeliskController.obName = oName; 
+        obeliskController.obName = NameObelisk(); 
         obeliskController.obID = obeliskNumber;
         obeliskController.obHeight = height;  
         obeliskController.obCoords = coords;
         obeliskController.domainTile = domainPatterns[Random.Range(0,domainPatterns.Length)]; 
 
-        Vector3Int StairsAndCapstone = new Vector3Int(coords.x, coords.y, coords.z + 1);
-        stacksMap.SetTile(StairsAndCapstone, block);
+        Vector3Int blockCoords = new Vector3Int(coords.x, coords.y, coords.z + 1);
+        stacksMap.SetTile(blockCoords, block);
 
      
         for (int n = 1; n <= height-1; n++) {
@@ -206,8 +203,8 @@ public class GameController : MonoBehaviour
         }
 
 
-        Vector3Int CapCoords = new Vector3Int(coords.x, coords.y, height + 1);
-        stacksMap.SetTile(CapCoords, capstone);
+        Vector3Int capCoords = new Vector3Int(coords.x, coords.y, height + 1);
+        stacksMap.SetTile(capCoords, capstone);
     }
 
 
@@ -218,17 +215,17 @@ public class GameController : MonoBehaviour
     public void SetObstacles() {
         for (int x = groundMap.origin.x; x < groundMap.origin.x + groundMap.size.x; x++) {
             for (int y = groundMap.origin.y; y < groundMap.origin.y + groundMap.size.y; y++) {
-                Vector3Int stairCoords = new Vector3Int(groundMap.origin.x, groundMap.origin.y, 0);
-                stairCoords.x = x;
-                stairCoords.y = y;
-                stairCoords.z = 1;
+                Vector3Int stackCoords = new Vector3Int(groundMap.origin.x, groundMap.origin.y, 0);
+                stackCoords.x = x;
+                stackCoords.y = y;
+                stackCoords.z = 1;
 
-                Tile steps = stacksMap.GetTile<Tile>(stairCoords);
+                Tile stackTile = stacksMap.GetTile<Tile>(stackCoords);
                
 
-                if (steps != null && steps.name != "stairs_bottom" && steps.name != "stairs_top" && steps.name != "cap" && steps.name != "stack_block") {
+                if (stackTile != null && stackTile.name != "stairs_bottom" && stackTile.name != "stairs_top" && stackTile.name != "cap" && stackTile.name != "stack_block") {
                     // Nav is written at z=0, the layer the cursor and pathing read.
-                    Vector3Int navCoords = new Vector3Int(stairCoords.x, stairCoords.y, 0); 
+                    Vector3Int navCoords = new Vector3Int(stackCoords.x, stackCoords.y, 0); 
                     navMap.SetTile(navCoords, pathStop);
                 }
 
@@ -242,12 +239,12 @@ public class GameController : MonoBehaviour
     public void ResetNav() {
         for (int x = navMap.origin.x; x < navMap.origin.x + navMap.size.x; x++) {
             for (int y = navMap.origin.y; y < navMap.origin.y + navMap.size.y; y++) {
-                Vector3Int stairCoords = new Vector3Int(navMap.origin.x, navMap.origin.y, 0);
-                stairCoords.x = x;
-                stairCoords.y = y;
-                stairCoords.z = 0;
+                Vector3Int navCoords = new Vector3Int(navMap.origin.x, navMap.origin.y, 0);
+                navCoords.x = x;
+                navCoords.y = y;
+                navCoords.z = 0;
                  
-                navMap.SetTile(stairCoords, null);
+                navMap.SetTile(navCoords, null);
 
           
 
