@@ -137,7 +137,7 @@ public class PlayerController : MonoBehaviour
 
     public void ToggleInputLock()
     {
-        inputLock = !inputLock ? true : false;
+        inputLock = !inputLock;
     }
 
     /// <summary>
@@ -192,7 +192,7 @@ public class PlayerController : MonoBehaviour
                 if (stackMap.HasTile(abovePosition) == true)   //We're taking from a stack
                 {
                     Debug.Log("This is a stack!");
-                    carriedTile = (TileBase)stackMap.GetTile(abovePosition);
+                    carriedTile = stackMap.GetTile(abovePosition);
 
                     // Stair tiles come in pairs stairsLevelDistance apart on x; taking the upper
                     // half puts a plain block back on the ground under its partner.
@@ -213,7 +213,7 @@ public class PlayerController : MonoBehaviour
                 }
                 else         //We're taking from the ground
                 {
-                    carriedTile = (TileBase)groundMap.GetTile(gridPosition);
+                    carriedTile = groundMap.GetTile(gridPosition);
 
                     if (carriedTile.name == "stairs_top" || carriedTile.name == "stairs_bottom") 
                     {
@@ -276,17 +276,17 @@ public class PlayerController : MonoBehaviour
         List<Vector3Int> adjacentTiles = GridFunctions.Instance.getAdjacentTiles(gridCoords);
 
         //Look into each adjacent tile to see if it's empty and has ground. If so, take it.
-        bool tempIfYouCanCancelWhileStillWalking = false;
+        bool stepChosen = false;
         foreach (Vector3Int adjacent in adjacentTiles)
         {
             Vector3Int above = new Vector3Int(adjacent.x, adjacent.y, 1);
             if (stackMap.HasTile(above) == false && groundMap.HasTile(adjacent))
             {
-                if (tempIfYouCanCancelWhileStillWalking == false)
+                if (stepChosen == false)
                 {
                     Debug.Log("I think that " + adjacent + " Is safe to step on");
                     gridCoords = adjacent;
-                    tempIfYouCanCancelWhileStillWalking = true; //temp until we get a good way to cancel walking to not-marked tiles
+                    stepChosen = true; //temp until we get a good way to cancel walking to not-marked tiles
                 }
 
 
@@ -452,24 +452,23 @@ public class PlayerController : MonoBehaviour
 
     private float getTotalPathLength()  //iterates through the pathfinder's list of points, aggregates length, and returns it.
     {
-        float agg = 0f;
+        float totalPathLength = 0f;
         List<Vector3Int> list = pathfinder.GetPathPointList();
         for(int i = 0; i + 1 < list.Count; i++)
         {
-            agg = agg + (list[i + 1] - list[i]).magnitude;
+            totalPathLength = totalPathLength + (list[i + 1] - list[i]).magnitude;
         }
 
-        return agg;
+        return totalPathLength;
     }
 
     public void MouseLeftClick()
     {
-        Vector2 m = mouseInput.Mouse.MousePosition.ReadValue<Vector2>();
-        Vector2 mouseWorldPosition = Camera.main.ScreenToWorldPoint(m);
+        Vector2 mousePos = mouseInput.Mouse.MousePosition.ReadValue<Vector2>();
+        Vector2 mouseWorldPosition = Camera.main.ScreenToWorldPoint(mousePos);
         Vector3Int mouseGridPosition = groundMap.WorldToCell(mouseWorldPosition);
 
         playerGridPosition = groundMap.WorldToCell(transform.position);
-        DoodleAnimator anim = pivotObject.GetComponent<DoodleAnimator>();
 
         // Walking is refused on holes, while input is locked, or when a hovered interactable takes
         // the click.
