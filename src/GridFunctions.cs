@@ -152,22 +152,22 @@ public class GridFunctions : MonoBehaviour
     /// x-then-y scan.
     /// </summary>
     public Vector3Int getNearestWalkableTile(Vector3Int coords) { // ie not pathstop
-        bool notFound = false; 
-        int count = 1; 
+        bool found = false; 
+        int range = 1; 
 
-        while (!notFound && count < 200) {
-            List<Vector3Int> nums = getRange(coords, count); 
+        while (!found && range < 200) {
+            List<Vector3Int> tilesInRange = getRange(coords, range); 
 
-            foreach (Vector3Int loc in nums) { 
+            foreach (Vector3Int loc in tilesInRange) { 
 
                 if (!navMap.HasTile(loc)) {
-                    notFound = true;
+                    found = true;
                     return loc; 
                 }
 
             }
 
-            count += 1; 
+            range += 1; 
 
         }
 
@@ -191,9 +191,8 @@ public class GridFunctions : MonoBehaviour
             Tilemap obeliskDomainTilemap = tilemapGO.GetComponent<Tilemap>();
 
             foreach (Vector3Int position in obeliskDomainTilemap.cellBounds.allPositionsWithin) {
-                Vector3Int tileCoords = new Vector3Int(position.x, position.y, position.z); 
-                if (obeliskDomainTilemap.HasTile(tileCoords)) {
-                    positions.Add(tileCoords); 
+                if (obeliskDomainTilemap.HasTile(position)) {
+                    positions.Add(position); 
                 }
             }
         }
