@@ -81,8 +81,6 @@ public class SoldierController : CursorInteractableMB
         victim = null;
         //This needs to happen after the RNG is seeded - because... reasons
         yield return new WaitForSeconds(.1f); 
-        GameObject pathingGrid = GameObject.Find("Grid");
-        SimplePathFinding2D pathfindingGrid = pathingGrid.GetComponent<SimplePathFinding2D>();
         spriteRenderer = pivotObject.GetComponent<SpriteRenderer>();
         blockSpriteRenderer = GetComponent<SpriteRenderer>();
         shadowRenderer = shadow.GetComponent<SpriteRenderer>();

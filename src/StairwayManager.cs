@@ -46,7 +46,6 @@ public class StairwayManager : MonoBehaviour
             // stairsLevelDistance 2 gives a top at (5,5,0).
             Vector3Int stairsExitCoords = new Vector3Int(stairsCoords.x + stairsLevelDistance, stairsCoords.y, 0);
             Debug.Log("Adding stairs at " + stairsCoords + ", " + stairsExitCoords);
-            Vector3 stairsExitTilePosition = groundMap.CellToWorld(stairsExitCoords);
 // Tile next to stairs
             groundMap.SetTile(stairsExitCoords, stairs_top);
             // Workers treat a nav tile under them as stuck, so removing it lets them stand on the
