@@ -36,9 +36,8 @@ public class AgreementBehavior : MonoBehaviour
 
     public void WriteAgreement(string obeliskName,int obeliskHeight, int obeliskID){
 
-        int debt = 0;
         // Debt is ten stones per unit of height, so an obelisk of height 7 quotes 70.
-        debt = obeliskHeight * 10;
+        int debt = obeliskHeight * 10;
         thisObeliskID = obeliskID;
         letterStrings = new string[] {"A loan agreement with the benevolent Obelisk " + obeliskName + " means unrestricted travel throughout it's expansive lands, and a feeling of security that comes from being backed by the authority of an obelisk " + debt + " feet high.  Enjoy convenient payment terms and exclusive member benefits. A new life begins today.  Take the pledge and join the domain of " + obeliskName + " right now while these unprecidented rates are available.", "Explore a world of possibilities as a valued member of the " + obeliskName + " family.  The time is now. Access power that is only limited by your imagination. Welcome home.",
         "Congratulations! You have been selected from hundreds of applicants to join the autonomous zone of " + obeliskName + ". As a respected member of the elite, you will enjoy the kind of comfort and security that can only come under the shadow of an obelisk that is " + debt + " feet high.  This is an opportunity like no other. An agreement with " + obeliskName + " means unparalleled access to territory and materials. This offer will not last- join today!"};

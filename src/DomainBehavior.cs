@@ -65,7 +65,7 @@ public class DomainBehavior : MonoBehaviour
             if(hasAgreement){
                 Vector3 goPosition = obeliskController.gameObject.transform.position;
                 // The scroll is raised half the obelisk's height above its base, at z 1.
-                Vector3 newpos = new Vector3(goPosition.x, goPosition.y + ((float)obeliskController.obHeight * 0.5f), 1);
+                Vector3 newpos = new Vector3(goPosition.x, goPosition.y + (obeliskController.obHeight * 0.5f), 1);
                 scrollPopup.transform.position = newpos;
                 scrollPopup.SetActive(true);
                 UpdateDebtUI();

@@ -45,10 +45,8 @@ public class FlowerManager : MonoBehaviour
         {
             
             if(flower != null){
-                FlowerController currentFlower = flower.GetComponent<FlowerController>();
-    
-                    bool hasRoom = GridFunctions.Instance.hasFourNeighbors(currentFlower.flowerGridPosition);
-                    List<Vector3Int> neighbors = GridFunctions.Instance.getAdjacentTiles(currentFlower.flowerGridPosition);
+                    bool hasRoom = GridFunctions.Instance.hasFourNeighbors(flower.flowerGridPosition);
+                    List<Vector3Int> neighbors = GridFunctions.Instance.getAdjacentTiles(flower.flowerGridPosition);
 
                 if(hasRoom){
                     Debug.Log("A flower has room to grow");
@@ -56,7 +54,6 @@ public class FlowerManager : MonoBehaviour
                     // A neighbour that already holds a roseBlock tile is left alone, so spreading
                     // never replaces a rose with a rose.
                     if(groundMap.GetTile(neighbors[choice]).name != "roseBlock"){
-                        Vector3 flowerSpawnLocation = groundMap.CellToWorld(neighbors[choice]);
                         groundMap.SetTile(neighbors[choice],roseBlock);
                         Debug.Log("A flower has room to grow and is growing");
                         RefreshAllFlowers();
@@ -80,7 +77,7 @@ public class FlowerManager : MonoBehaviour
             }
         }
         AllFlowers.Clear();
-        Vector3Int s = new Vector3Int(groundMap.origin.x, groundMap.origin.y, 0);
+        Vector3Int cellPosition = new Vector3Int(groundMap.origin.x, groundMap.origin.y, 0);
 
         // The scan covers the map's bounds, from origin to origin plus size on each axis.
         for (int x = groundMap.origin.x; x < groundMap.origin.x + groundMap.size.x; x++)
@@ -88,15 +85,15 @@ public class FlowerManager : MonoBehaviour
 
                     for (int y = groundMap.origin.y; y < groundMap.origin.y + groundMap.size.y; y++)
                     {
-                        s.x = x;
-                        s.y = y;
-                        AnimatedTile groundTile = groundMap.GetTile<AnimatedTile>(s);
+                        cellPosition.x = x;
+                        cellPosition.y = y;
+                        AnimatedTile groundTile = groundMap.GetTile<AnimatedTile>(cellPosition);
 
                         if (groundTile != null)
                         {
                             if(  groundTile.name == "roseBlock")
                                 {
-                                    Vector3 flowerSpawnLocation = groundMap.CellToWorld(s);
+                                    Vector3 flowerSpawnLocation = groundMap.CellToWorld(cellPosition);
                                     var flower = Instantiate(flowerObject, flowerSpawnLocation, Quaternion.identity).GetComponent<FlowerController>();
                                     Register(flower);
                                 }

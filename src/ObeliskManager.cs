@@ -84,8 +84,7 @@ public class ObeliskManager : MonoBehaviour
 
     void Start()
     {
-        List< ObeliskController> ObeliskInstances = AllObelisks;
-        Debug.Log("There are " + ObeliskInstances.Count + " obelisks");
+        Debug.Log("There are " + AllObelisks.Count + " obelisks");
     }
     void OnDestroy()
     {

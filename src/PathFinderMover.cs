@@ -71,8 +71,8 @@ public class PathFinderMover : MonoBehaviour
         {
             // Checked every frame until arrival; paths longer than 15 units are dropped unless
             // unlimitedDistanceAllowed is set.
-            var limitedPath = getTotalPathLength() > 15;
-            if (limitedPath && unlimitedDistanceAllowed == false)
+            var tooFar = getTotalPathLength() > 15;
+            if (tooFar && unlimitedDistanceAllowed == false)
             {
                 //If true, we will haveReachedDestination because we stopped the path request because it was too far away.
                 Debug.Log("Path request too far!!!");

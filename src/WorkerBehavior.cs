@@ -147,10 +147,10 @@ public class WorkerBehavior : CursorInteractableMB
     //CursorInteractableMB
     public override void doInteraction()
     {
-        GridCursor.CursorType cursorTypeOne = GridCursor.CursorType.Null;
-        if(hasInteractionThatOverridesWalkOrWorkAtCurrentMousePos(ref cursorTypeOne))
+        GridCursor.CursorType overrideCursorSprite = GridCursor.CursorType.Null;
+        if(hasInteractionThatOverridesWalkOrWorkAtCurrentMousePos(ref overrideCursorSprite))
         {
-            cursorTypeOne = GridCursor.CursorType.NotAllowed;
+            overrideCursorSprite = GridCursor.CursorType.NotAllowed;
 
         }
     }
@@ -162,8 +162,8 @@ public class WorkerBehavior : CursorInteractableMB
         {
             hasBlock = true;
             // A null or non-Tile carriedTile shows the flowerBlock sprite instead.
-            Tile ti = carriedTile as Tile;
-            if (ti == null)
+            Tile tile = carriedTile as Tile;
+            if (tile == null)
             {
                 // Use Custom
                 blockSpriteRenderer.sprite = flowerBlock;
@@ -171,7 +171,7 @@ public class WorkerBehavior : CursorInteractableMB
             else
             {
 
-                blockSpriteRenderer.sprite = ti.sprite;
+                blockSpriteRenderer.sprite = tile.sprite;
             }
             blockSpriteRenderer.enabled = true;
             movementSpeed = 2.1f;
