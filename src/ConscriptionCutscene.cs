@@ -42,9 +42,9 @@ public class ConscriptionCutscene : MonoBehaviour
 
 
     IEnumerator floppyLoad(){
-        Cursor.SetCursor(watchCursor, new Vector2(0, 0), cursorMode);
+        Cursor.SetCursor(watchCursor, Vector2.zero, cursorMode);
         yield return new WaitForSeconds(3);
-        Cursor.SetCursor(null, new Vector2(0, 0), cursorMode);
+        Cursor.SetCursor(null, Vector2.zero, cursorMode);
     }
 
     public void ConscriptionEnd(){
@@ -56,6 +56,6 @@ public class ConscriptionCutscene : MonoBehaviour
     }
 
     void OnDestroy(){
-        Cursor.SetCursor(null, new Vector2(0, 0), cursorMode);
+        Cursor.SetCursor(null, Vector2.zero, cursorMode);
     }
 }

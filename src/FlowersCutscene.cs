@@ -48,9 +48,9 @@ public class FlowersCutscene : MonoBehaviour
 
 
     IEnumerator floppyLoad(){
-        Cursor.SetCursor(watchCursor, new Vector2(0, 0), cursorMode);
+        Cursor.SetCursor(watchCursor, Vector2.zero, cursorMode);
         yield return new WaitForSeconds(3);
-        Cursor.SetCursor(null, new Vector2(0, 0), cursorMode);
+        Cursor.SetCursor(null, Vector2.zero, cursorMode);
     }
 
     public void FlowersEnd(){
@@ -62,6 +62,6 @@ public class FlowersCutscene : MonoBehaviour
     }
 
     void OnDestroy(){
-        Cursor.SetCursor(null, new Vector2(0, 0), cursorMode);
+        Cursor.SetCursor(null, Vector2.zero, cursorMode);
     }
 }

@@ -114,10 +114,10 @@ public class IconBehavior : MonoBehaviour, IPointerDownHandler, IBeginDragHandle
 		text.color = black;
 	}
     IEnumerator floppyLoad(){
-        Cursor.SetCursor(watchCursor, new Vector2(0, 0), cursorMode);
+        Cursor.SetCursor(watchCursor, Vector2.zero, cursorMode);
         GUIController.Instance.GetComponent<AudioSource>().Play();
         yield return new WaitForSeconds(3);
-        Cursor.SetCursor(null, new Vector2(0, 0), cursorMode);
+        Cursor.SetCursor(null, Vector2.zero, cursorMode);
     }
 
     public void startGame(){

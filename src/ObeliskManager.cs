@@ -60,7 +60,7 @@ public class ObeliskManager : MonoBehaviour
         {
             Debug.Log(dueObeliskID + " debt"); 
 
-            Vector3 spawnPos = new Vector3(0,0,0);
+            Vector3 spawnPos = Vector3.zero;
             GameObject pastDueTextClone = Instantiate(billObject, spawnPos, Quaternion.identity);
             MessageManager.Instance.billsUp++;
             ((RectTransform)(pastDueTextClone.transform)).pivot = new Vector2(0.5f, yPosIterator);
