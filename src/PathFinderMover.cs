@@ -5,7 +5,7 @@ using UnityEngine.Tilemaps;
 public class PathFinderMover : MonoBehaviour
 {
     public SimplePathFinding2D pathfindingGrid;
-    Vector3Int playerGridPosition;
+    Vector3Int moverGridPosition;
     public Tilemap groundMap;
 
     private Rigidbody2D rb;
@@ -88,7 +88,7 @@ public class PathFinderMover : MonoBehaviour
         Vector2 screenPosition = Input.mousePosition;
         Vector2 mouseWorldPosition = Camera.main.ScreenToWorldPoint(screenPosition);
         Vector3Int gridPosition = groundMap.WorldToCell(mouseWorldPosition);
-        playerGridPosition = groundMap.WorldToCell(transform.position);
+        moverGridPosition = groundMap.WorldToCell(transform.position);
         // Clicks off the ground or on something that overrides walking don't start a path.
         if(groundMap.HasTile(gridPosition) && !GridCursor.OverridingWalk)
             moveToWorldPosition(mouseWorldPosition);
@@ -137,9 +137,9 @@ public class PathFinderMover : MonoBehaviour
     void FixedUpdate()
     {
         isMoving = false;
-        playerGridPosition = groundMap.WorldToCell(transform.position);
+        moverGridPosition = groundMap.WorldToCell(transform.position);
 
-        if(!groundMap.HasTile(playerGridPosition) && !falling)
+        if(!groundMap.HasTile(moverGridPosition) && !falling)
         {
             Debug.LogError("FELL OFF???");
         }
